@@ -50,6 +50,8 @@ public class Player : MonoBehaviour {
 	}
 	
 	private void AudioPlayDamage() {
+		Debug.Log("Audio damage");
+		audio.PlayOneShot(damageSound);
 	}
     //End Audio
 
