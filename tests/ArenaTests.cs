@@ -22,7 +22,7 @@ public class ArenaTests
 	[Fact]
 	public void FourPointsShowTheWinnerZeroHidesAllAndOtherNumbersChangeNothing()
 	{
-		a.ui.PlayerScore(3, 5);
+		a.ui.PlayerScore(3, 4);
 		Assert.DoesNotContain(false, Markers(4));
 		a.ui.PlayerScore(4, 0);
 		a.ui.PlayerScore(-1, 0);
