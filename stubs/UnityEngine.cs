@@ -250,8 +250,8 @@ namespace UnityEngine
 		// The nearest collider on a layer in the mask that the segment crosses.
 		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask) => new RaycastHit2D
 		{
-			collider = Engine.Live<Collider2D>().Where(c => (layerMask & 1 << c.gameObject.layer) != 0 && c.Cross(start, end) <= 1)
-				.OrderBy(c => c.Cross(start, end)).FirstOrDefault()
+			collider = Engine.Live<Collider2D>().Where(c => (layerMask & 1 << c.gameObject.layer) != 0)
+				.Select(c => (c, at: c.Cross(start, end))).Where(h => h.at <= 1).OrderBy(h => h.at).FirstOrDefault().c
 		};
 
 		public static void IgnoreCollision(Collider2D collider1, Collider2D collider2) { ignored.Add((collider1, collider2)); ignored.Add((collider2, collider1)); }
@@ -273,8 +273,9 @@ namespace UnityEngine
 			foreach (var (from, along, half) in new[] { (a.x - c.x, b.x - a.x, size.x / 2), (a.y - c.y, b.y - a.y, size.y / 2) })
 			{
 				if (along == 0) { if (Math.Abs(from) > half) return 2; continue; }
-				enter = Math.Max(enter, Math.Min((-half - from) / along, (half - from) / along));
-				exit = Math.Min(exit, Math.Max((-half - from) / along, (half - from) / along));
+				float t1 = (-half - from) / along, t2 = (half - from) / along;
+				enter = Math.Max(enter, Math.Min(t1, t2));
+				exit = Math.Min(exit, Math.Max(t1, t2));
 			}
 			return enter <= exit ? enter : 2;
 		}
