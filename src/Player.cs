@@ -96,6 +96,7 @@ public class Player : MonoBehaviour {
             // Listeners run before Destroy, so they still see this player's object.
             OnDamage(this, killer);
         }
+        Destroy(_hookshot.hookshot);
         Destroy(gameObject);
     }
 
