@@ -145,7 +145,6 @@ public class Hookshot : MonoBehaviour
 		
 		//New link needs to be translated back on the line facing the Player
 		Vector2 translateBy = -newLinkAnchor;
-		Vector2 n = (endLinkPart.transform.position - transform.position).normalized;
 		translateBy.Scale (endLinkPart.transform.localScale);
 		
 		// Translate works in local space, so the Anchor2 offset, scaled like the neighbour,
