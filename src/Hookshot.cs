@@ -155,9 +155,9 @@ public class Hookshot : MonoBehaviour
 		links.Insert (0, newLink);
 
 
-		Collider2D[] c = newLink.GetComponents<Collider2D>();
+		Collider2D[] colliders = newLink.GetComponents<Collider2D>();
 		
-		foreach(Collider2D c2d in c) {
+		foreach(Collider2D c2d in colliders) {
 			Physics2D.IgnoreCollision(c2d, player.collider2D);
 		}
 	}
@@ -165,8 +165,8 @@ public class Hookshot : MonoBehaviour
 	//Removes all chains from the scene. Used to cleanup
 	public void DestroyChain ()
 	{
-		foreach (GameObject i in links) {
-			DestroyObject (i);
+		foreach (GameObject link in links) {
+			DestroyObject (link);
 		}
 		
 		links.Clear ();
@@ -218,8 +218,8 @@ public class Hookshot : MonoBehaviour
 		//Depending now on the hookshot joint to drag the ball around
 		hookshotEnd.GetComponent<Hook>().hitEnabled = false;
 
-		foreach(GameObject link2 in links)
-			link2.rigidbody2D.velocity = Vector2.zero;
+		foreach(GameObject link in links)
+			link.rigidbody2D.velocity = Vector2.zero;
 
 		AttachLinks ();
 	}
