@@ -331,7 +331,7 @@ public class Hookshot : MonoBehaviour
 		AttachLinks ();
 		// The player hangs from links[0], the link nearest it, at that link's Anchor1.
 		GameObject link = links [0];
-		Vector2 playerAnchor = new Vector2 (0f,0f);
+		Vector2 playerAnchor = Vector2.zero;
 		Vector3 linkAnchor = link.GetComponent<Link> ().Anchor1.localPosition;
 
 		
